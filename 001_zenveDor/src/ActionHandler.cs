@@ -1,0 +1,7 @@
+namespace zenveDor
+{
+    /// <summary>
+    /// Parameterless callback with no return value.
+    /// </summary>
+    public delegate void ActionHandler();
+}
