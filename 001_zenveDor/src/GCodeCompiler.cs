@@ -193,13 +193,15 @@ namespace zenveDor
 
         sdCardWriter.close();
 
-        // The part header is only built when StoreProgram is set, and is not written here.
+        // The part header is only built and written into the card's header blocks when
+        // StoreProgram is set.
         if (machine.StoreProgram) {
           PartFile partFile      = new PartFile(machine);
           partFile.Extents       = extents;
           // synch is read as milliseconds, so 90500 gives 90 seconds; fractions are dropped.
           partFile.MachiningTime = new TimeSpan(0, 0, (int) sdCardWriter.synch / 1000 );
           partFile.CompileTime   = DateTime.Now - compileStartTime;
+          machine.sdCard.writeHeader(partFile.asBuffer());
         }
 
         foreach(AxisState axis in machine.Axes)

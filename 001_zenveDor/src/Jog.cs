@@ -15,7 +15,7 @@ namespace zenveDor {
 
         public void Start(int[] distances, ushort Velocity) {
             requireReady();
-            var command = new ZenveDorCommand(usbCommandEnum.USBJOGMOVE);
+            var command = new ZenveDorCommand(usbCommandEnum.USBRELATIVELINEARPOSITIONMOVEXYZABC);
             command.velocity = Velocity;
             // Copies one distance per entry; more entries than the command has axes throws, fewer
             // leave the remaining axes at their defaults.
@@ -45,7 +45,7 @@ namespace zenveDor {
 
         public void ZeroCoordinates() {
             requireReady();
-            var command = new ZenveDorCommand(usbCommandEnum.USBSETSYNCH);
+            var command = new ZenveDorCommand(usbCommandEnum.USBSETCOORDSXYZABC);
             // Zeroes every axis in the command and then selects all six with the location mask 63,
             // which is bits 0 to 5.
             foreach (int i in ZenveDor.AxisIds) {

@@ -1,4 +1,3 @@
-using IniReader;
 using System;
 using System.Collections.Generic;
 using System.Linq;

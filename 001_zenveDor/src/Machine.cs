@@ -80,7 +80,7 @@ namespace zenveDor {
 				if (Status.IsConnected)
 				{
 					ZenveDorCommand cmd;
-					cmd = new ZenveDorCommand (usbCommandEnum.USBDVRPULSE);
+					cmd = new ZenveDorCommand (usbCommandEnum.USBSIMMODE);
 					cmd.xAxis = disengaged ? 1 : 0;
 					this.zenveDor.sendCommand (cmd);
 				}
@@ -107,7 +107,7 @@ namespace zenveDor {
 					Log.add (String.Format("feedRateOverride {0} commanded {1}", 
 						feedRateOverride, commandedFeedRateOverride));
 					ZenveDorCommand cmd;
-					cmd = new ZenveDorCommand (usbCommandEnum.USBFRO);
+					cmd = new ZenveDorCommand (usbCommandEnum.USBSETOVERRIDE);
 					cmd.velocity = setting; // FRO value
 					this.zenveDor.sendCommand (cmd);
 				}
@@ -237,7 +237,7 @@ namespace zenveDor {
 		public Alerts Alerts;
 		private void moveToPartLocation()
 		{
-			ZenveDorCommand cmd = new ZenveDorCommand(usbCommandEnum.USBMOVETO);
+			ZenveDorCommand cmd = new ZenveDorCommand(usbCommandEnum.USBLINEARPOSITIONMOVEXYZABC);
 			foreach (AxisState a in Axes)
 			{
 				// Part location is converted to absolute step counts per axis.
@@ -352,7 +352,7 @@ namespace zenveDor {
 			PartLocationLocked = true;
 			if (moveToPart)
 				moveToPartLocation();
-			ZenveDorCommand cmd = new ZenveDorCommand(usbCommandEnum.USBRUNSDCARD);
+			ZenveDorCommand cmd = new ZenveDorCommand(usbCommandEnum.USBRUNFILE);
 			cmd.xAxis = 6;
 			zenveDor.sendCommand(cmd);
 		}
@@ -458,7 +458,7 @@ namespace zenveDor {
 		}
 		public void outIo(byte mask, byte value) {
 			require (Status.IsOperational);
-			ZenveDorCommand cmd = new ZenveDorCommand(usbCommandEnum.USBOUTIO);
+			ZenveDorCommand cmd = new ZenveDorCommand(usbCommandEnum.USBOUTPUT);
 			// The mask selects which outputs change; value gives their new state.
 			cmd.axes[0] = (int)mask;
 			cmd.axes[1] = (int)value;

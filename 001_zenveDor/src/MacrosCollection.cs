@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Tao.OpenGl;
-using Tao.Platform.Windows;
 using UsbLibrary;
 using System.IO.Ports;
 using System.Xml.Serialization;

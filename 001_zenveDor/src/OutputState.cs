@@ -20,7 +20,7 @@ namespace zenveDor {
             // update.
             get { return (zenveDor.firmwareStatus.outio & mask) != 0; }
             set {
-                var command = new ZenveDorCommand(usbCommandEnum.USBSETPORTS);
+                var command = new ZenveDorCommand(usbCommandEnum.USBOUTPUT);
                 // axes[0] selects which bits to change and axes[1] gives their new values, so
                 // other outputs are untouched.
                 command.axes[0] = mask;

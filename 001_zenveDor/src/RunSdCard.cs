@@ -19,7 +19,7 @@ namespace zenveDor {
                 // The RUNNING bit is only trusted while the machine is operational, so stale
                 // status bits after a disconnect do not count as running.
                 return machine.Status.IsOperational
-                    && (machine.zenveDor.firmwareStatus.stat & StatusEnum.RUNNING) != 0;
+                    && (machine.zenveDor.firmwareStatus.stat & StatusEnum.STATFILERUNNING) != 0;
             }
         }
 

@@ -54,7 +54,7 @@ namespace zenveDor {
         }
 
         internal void setIndependentAcceleration() {
-            ZenveDorCommand command = new ZenveDorCommand(usbCommandEnum.USBINDEPENDENTACCELERATION);
+            ZenveDorCommand command = new ZenveDorCommand(usbCommandEnum.USBSETINDEPENDENTACCEL);
             command.xAxis = accelerationParameter;
             sendCommand(command);
         }
@@ -218,7 +218,7 @@ namespace zenveDor {
         }
 
         internal void setPositionsToZero() {
-            var command = new ZenveDorCommand(usbCommandEnum.USBSETSYNCH);
+            var command = new ZenveDorCommand(usbCommandEnum.USBSETCOORDSXYZABC);
             // 63 sets bits 0 to 5 to select all six axes; setPositionToZero below selects one axis
             // bit.
             command.loc = 63;
@@ -226,7 +226,7 @@ namespace zenveDor {
         }
 
         internal void setPositionToZero(int axisId) {
-            var command = new ZenveDorCommand(usbCommandEnum.USBSETSYNCH);
+            var command = new ZenveDorCommand(usbCommandEnum.USBSETCOORDSXYZABC);
             command.loc = maskForAxisId(axisId);
             sendCommand(command);
         }

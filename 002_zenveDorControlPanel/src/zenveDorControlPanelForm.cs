@@ -27,6 +27,9 @@ namespace zenveDorControlPanel
       // Built after the machine exists, since the builders read machine.Definition and subscribe
       // to its events.
       InitializeComponent ();
+      // Nothing else raises StatusChanged while the machine is not enabled; this shows the controls
+      // its status, and the alert menu its first items.
+      machine.doAction (null, delegate { });
 
       KeyPreview = true;
       KeyPress += (object sender, KeyPressEventArgs e) => {
@@ -223,7 +226,12 @@ namespace zenveDorControlPanel
       TableLayoutPanel panel = new TableLayoutPanel ();
       panel.AutoSize = true;
       panel.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-      panel.Dock = DockStyle.Fill;
+      // Mono sizes an auto-sized GroupBox from its Fill-docked child's bounds, which then grow
+      // each other; a table in a group box is placed in its display area instead.
+      if (buildStack.Peek () is GroupBox)
+        panel.Location = buildStack.Peek ().DisplayRectangle.Location;
+      else
+        panel.Dock = DockStyle.Fill;
       panel.ColumnCount = columnCount;
       for (int i = 0; i < panel.ColumnCount; i++) {
         panel.ColumnStyles.Add (new ColumnStyle ());
@@ -391,7 +399,7 @@ namespace zenveDorControlPanel
               });
             }
 
-            if (style == CoordinateStyle.Machine) {
+            if (style == CoordinateStyle.MachineCoordinates) {
               add (0, machine.Definition.Axes.Length, (ColumnRow cr) => {
                 add ("V", (Label velocityNameLabel) => {
                   velocityNameLabel.BackColor = Color.Bisque;
@@ -466,8 +474,8 @@ namespace zenveDorControlPanel
     {
       add ("Machine", (GroupBox groupBox) => {
         add (1, 4, (TableLayoutPanel p) => {
-          coordinatesGroupBox ("Machine Position", CoordinateStyle.Machine);
-          coordinatesGroupBox ("Part Position", CoordinateStyle.Part);
+          coordinatesGroupBox ("Machine Position", CoordinateStyle.MachineCoordinates);
+          coordinatesGroupBox ("Part Position", CoordinateStyle.PartCoordinates);
           jogGroupBox ();
           runGroupBox ();
         });

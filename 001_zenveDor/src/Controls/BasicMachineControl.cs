@@ -25,6 +25,8 @@ namespace zenveDor.Controls
         public BasicMachineControl()
         {
             InitializeComponent();
+            // Hands this control the machine of the machine controls beside it on its form.
+            new MachineFinder(this);
             // With a null machine this only adds the warning label; startUsingMachine is not
             // called.
             setMachine(null);
