@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -29,7 +30,7 @@ public abstract class Connected : IDisposable
   {
     DateTime timeout = DateTime.Now.AddSeconds(20);
     while (!condition()) {
-      Assert.True(DateTime.Now < timeout, "timed out");
+      Assert.True(DateTime.Now < timeout, "timed out\n" + string.Join("\n", machine.Log.from(System.Math.Max(0, machine.Log.NextSerialNumber - 40)).Select(e => e.ToString())));
       Application.DoEvents();
       Thread.Sleep(10);
     }

@@ -64,6 +64,7 @@ namespace zenveDor {
 			id = setId;
 		}
 		internal void compilerMoveTo(double x) { stepCompiler.moveTo(x); }
+		internal void compilerRestart() { stepCompiler = new StepCompiler(); }
 		internal short VelReg { get { return stepCompiler.VelReg; } }
 		private String doubleInUnitsString(double value)
 		{

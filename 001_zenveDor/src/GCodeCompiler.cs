@@ -148,6 +148,8 @@ namespace zenveDor
       {
         // Extents are indexed by axis Id, so Ids must run from 0 to Axes.Length - 1.
         extents[axis.Id]     = new Extent();
+        // Each part's steps count from its own origin, not from where the last part ended.
+        axis.compilerRestart();
       }
 
 
@@ -280,7 +282,8 @@ namespace zenveDor
       if (err != null) {
         throw new ApplicationException(String.Format("compile {0}", err));
       }
-      // Reached only after output ends, so the process is expected to be finishing.
+      // Reached only after output ends; the exit code is there once the process has exited.
+      process.WaitForExit();
       if (process.ExitCode != 0) {
         throw new ApplicationException("compile was not successful" );
       }

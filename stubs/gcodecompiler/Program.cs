@@ -8,18 +8,16 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using IniParser;
-using IniParser.Model;
 
 class GCodeCompilerStandIn {
   static StreamWriter output = new StreamWriter(Console.OpenStandardOutput());
 
   static int Main(string[] args) {
     int iniIndex = Array.IndexOf(args, "-ini");
-    IniData ini = new FileIniDataParser().ReadFile(args[iniIndex + 1]);
+    string[] ini = File.ReadAllLines(args[iniIndex + 1]);
     string source = args.Where((a, i) => i != iniIndex && i != iniIndex + 1).Last();
-    string[] names = ini["TRAJ"]["COORDINATES"].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-    double[] maxVelocity = names.Select((n, i) => double.Parse(ini["AXIS_" + i]["MAX_VELOCITY"])).ToArray();
+    string[] names = iniValue(ini, "TRAJ", "COORDINATES").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+    double[] maxVelocity = names.Select((n, i) => double.Parse(iniValue(ini, "AXIS_" + i, "MAX_VELOCITY"))).ToArray();
     output.WriteLine("gcodecompiler stand-in: " + source);
     output.WriteLine("BEGIN MOTION ");
     string[] lines = File.ReadAllLines(source);
@@ -73,6 +71,19 @@ class GCodeCompilerStandIn {
     }
     output.Flush();
     return 0;
+  }
+
+  // The value of "key = value" in the [section] of the ini file's lines.
+  static string iniValue(string[] ini, string section, string key) {
+    string current = null;
+    foreach (string line in ini) {
+      Match match = Regex.Match(line, @"^\s*\[(.*)\]|^\s*([^=]*?)\s*=\s*(.*?)\s*$");
+      if (match.Groups[1].Success)
+        current = match.Groups[1].Value;
+      else if (current == section && match.Groups[2].Value == key)
+        return match.Groups[3].Value;
+    }
+    throw new InvalidDataException("no " + key + " in [" + section + "]");
   }
 
   static int error(int lineNumber, string message) {
