@@ -47,6 +47,7 @@ public abstract class Connected : IDisposable
   protected void waitForStandstill()
   {
     Thread.Sleep(150);
+    machine.refreshStatusAndRaiseEvent();
     waitUntil(() => !machine.Status.IsMoveInProgress);
   }
 

@@ -25,7 +25,7 @@ public class ConnectionTests : Connected
     waitUntil(() => machine.Status.IsPaused);
     int paused = steps(1);
     Thread.Sleep(300);
-    waitUntil(() => true);
+    machine.refreshStatusAndRaiseEvent();
     Assert.Equal(paused, steps(1));
     machine.resume();
     waitUntil(() => steps(1) > paused + 100);
@@ -33,7 +33,7 @@ public class ConnectionTests : Connected
     waitForStandstill();
     int stopped = steps(1);
     Thread.Sleep(300);
-    waitUntil(() => true);
+    machine.refreshStatusAndRaiseEvent();
     Assert.Equal(stopped, steps(1));
   }
 
