@@ -37,10 +37,11 @@ namespace zenveDorControlPanel
         return;
       AxisState x = machine.Axes [0], y = machine.Axes [1];
       // The limits fill the control less a margin, the second axis upwards.
-      float scale = (float)System.Math.Min ((Width - 20) / System.Math.Max (x.Limits.WidthInMm, 1e-6),
-                                            (Height - 20) / System.Math.Max (y.Limits.WidthInMm, 1e-6));
+      const int margin = 40;
+      float scale = (float)System.Math.Min ((Width - 2 * margin) / System.Math.Max (x.Limits.WidthInMm, 1e-6),
+                                            (Height - 2 * margin) / System.Math.Max (y.Limits.WidthInMm, 1e-6));
       System.Func<double, double, PointF> point = (xMm, yMm) => new PointF (
-        10 + (float)(xMm - x.Limits.Min) * scale, Height - 10 - (float)(yMm - y.Limits.Min) * scale);
+        margin + (float)(xMm - x.Limits.Min) * scale, Height - margin - (float)(yMm - y.Limits.Min) * scale);
       System.Func<double, double, double, double, RectangleF> rectangle = (x0, y0, x1, y1) => {
         PointF a = point (x0, y1), b = point (x1, y0);
         return new RectangleF (a.X, a.Y, b.X - a.X, b.Y - a.Y);

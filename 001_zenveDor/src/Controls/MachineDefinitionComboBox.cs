@@ -20,7 +20,8 @@ namespace zenveDor.Controls
             // current selection and machine state.
             menu.Items.Add("Create new definition", null, delegate(object sender2, EventArgs e2)
             {
-                editObject(collection.createNewItem());
+                // A saved new definition is the selection, so it becomes the machine's definition.
+                editObject(collection.createNewItem(), delegate() { Machine.Definition = (MachineDefinition)SelectedObject; });
             });
             menu.Items.Add("Edit", null, delegate(object sender2, EventArgs e2)
             {
