@@ -38,16 +38,6 @@ public class ConnectionTests : Connected
   }
 
   [Fact]
-  public void EmergencyStopEndsAMove()
-  {
-    machine.Commands.Jog.Start(new[] { 100000 }, 2000);
-    waitUntil(() => machine.Status.IsMoveInProgress);
-    machine.eStop();
-    waitForStandstill();
-    Assert.True(logged("USBESTOP"));
-  }
-
-  [Fact]
   public void AnOutputFlipsTheControllersBit()
   {
     machine.outIo(1, 1);

@@ -81,6 +81,7 @@ public class ControlTests : Connected
     waitUntil(() => machine.Status.IsMoveInProgress);
     new EStopButton(machine).PerformClick();
     waitForStandstill();
+    Assert.True(logged("USBESTOP"));
   }
 
   [Fact]
