@@ -102,9 +102,10 @@ namespace UsbLibrary {
     }
 
     static bool isOpen(IntPtr handle) {
-      if (!openHandles.Contains(handle.ToInt64()))
-        fail("the device handle is not open");
-      return openHandles.Contains(handle.ToInt64());
+      if (openHandles.Contains(handle.ToInt64()))
+        return true;
+      fail("the device handle is not open");
+      return false;
     }
 
     static int fail(string message) {

@@ -18,10 +18,8 @@ namespace zenveDor.Controls
 		protected virtual void mouseUp() { }
 
 		public AxisButton(Machine setMachine, int setAxisId)
-			: base(setMachine)
 		{
-			mp.RemoveDependencies();
-			mp = new AxisProperty(setMachine, this, new ActionHandler(definitionChanged), new ActionHandler(statusChanged), setAxisId);
+			setMp(new AxisProperty(setMachine, this, new ActionHandler(definitionChanged), new ActionHandler(statusChanged), setAxisId));
 			MouseDown += delegate { Machine.doAction(this, mouseDown); };
 			MouseUp += delegate { Machine.doAction(this, mouseUp); };
 		}

@@ -3,7 +3,8 @@ using System.Windows.Forms;
 namespace zenveDor.Controls
 {
 	/// <summary>
-	/// A button bound to a machine; a click runs click() through Machine.doAction.
+	/// A button bound to a machine; a click runs click() through Machine.doAction. A subclass may set
+	/// its own MachineProperty with setMp.
 	/// </summary>
 	public class MachineButton : Button
 	{
@@ -18,11 +19,21 @@ namespace zenveDor.Controls
 
 		protected virtual void statusChanged() { }
 
-		public MachineButton(Machine setMachine)
+		protected MachineButton()
 		{
 			AutoSize = true;
-			mp = new MachineProperty(setMachine, this, new ActionHandler(definitionChanged), new ActionHandler(statusChanged));
 			Click += delegate { Machine.doAction(this, click); };
+		}
+
+		public MachineButton(Machine setMachine)
+			: this()
+		{
+			setMp(new MachineProperty(setMachine, this, new ActionHandler(definitionChanged), new ActionHandler(statusChanged)));
+		}
+
+		protected void setMp(MachineProperty setMachineProperty)
+		{
+			mp = setMachineProperty;
 		}
 
 		public Machine Machine
