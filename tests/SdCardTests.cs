@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using Xunit;
 using zenveDor;
 using zenveDor.SdCard;
@@ -31,10 +33,12 @@ public class SdCardTests : Connected
   }
 
   /// <summary>
-  /// A failure ends the process, with any dialog that a failed compile left open.
+  /// A failure ends the process, with any dialog that a failed compile left open. The program runs
+  /// in a culture that writes a comma for the decimal point.
   /// </summary>
   static void Main()
   {
+    CultureInfo.DefaultThreadCurrentCulture = Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
     using (var test = new SdCardTests()) {
       try {
         test.compileAndRun();
@@ -53,8 +57,10 @@ public class SdCardTests : Connected
     waitUntil(() => machine.Status.IsSdCardReadyForCompile);
     string file = Path.GetTempFileName();
     File.WriteAllLines(file, new[] { "G21 G1 X2 Y1 F600", "G20 M3 G0 X0.1 Z-0.05 (in inches)", "M5 G1 X0 F10" });
-    // The second compile of the part counts its steps from its own origin again.
+    // The second compile of the part counts its steps from its own origin again, and runs the
+    // compiler in its own window.
     for (int compile = 0; compile < 2; compile++) {
+      machine.DebugEnabled = compile == 1;
       machine.Commands.CompileToSdCard.CompileToSDCard(file);
       waitUntil(() => !machine.Commands.CompileToSdCard.IsRunning && machine.Status.IsSdCardValid);
     }

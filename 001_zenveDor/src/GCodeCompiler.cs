@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Diagnostics;
+using System.Globalization;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -100,7 +101,7 @@ namespace zenveDor
       ini.Section = "EMCMOT";
       // Periods are written in nanoseconds as the interpreter reads them from this file.
       ini.Write("BASE_PERIOD", 1000000);
-      ini.Write("SERVO_PEIOD", 1000000);
+      ini.Write("SERVO_PERIOD", 1000000);
       ini.Write("TRAJ_PERIOD", 10000000);
       ini.Section = "RS274NGC";
       ini.Write("PARAMETER_FILE", "zenvedor.var");
@@ -120,16 +121,16 @@ namespace zenveDor
       ini.Write("ANGULAR_UNITS", "1.0");
       ini.Write("CYCLE_TIME", "0.001");
       ini.Write("DEFAULT_VELOCITY", 1);
-      ini.Write("MAX_VELOCITY", machine.Definition.MaxVelocityInMmPerSec.ToString());
+      ini.Write("MAX_VELOCITY", machine.Definition.MaxVelocityInMmPerSec.ToString(CultureInfo.InvariantCulture));
       ini.Write("DEFAULT_ACCELERATION", 1);
-      ini.Write("MAX_ACCELERATION", machine.Definition.MaxAccelerationInMmPerSecPerSec.ToString());
+      ini.Write("MAX_ACCELERATION", machine.Definition.MaxAccelerationInMmPerSecPerSec.ToString(CultureInfo.InvariantCulture));
       foreach (AxisState axis in machine.Axes)
       {
         ini.Section = "AXIS_" + axis.Id;
         ini.Write("TYPE", "LINEAR");
         ini.Write("UNITS", "1.0");
-        ini.Write("MAX_VELOCITY", ((double) (DoubleWithUnitProperty) axis.Definition.maxVelocity).ToString());
-        ini.Write("MAX_ACCELERATION", ((double) (DoubleWithUnitProperty) axis.Definition.maxAcceleration).ToString());
+        ini.Write("MAX_VELOCITY", ((double) (DoubleWithUnitProperty) axis.Definition.maxVelocity).ToString(CultureInfo.InvariantCulture));
+        ini.Write("MAX_ACCELERATION", ((double) (DoubleWithUnitProperty) axis.Definition.maxAcceleration).ToString(CultureInfo.InvariantCulture));
         ini.Write("BACKLASH", "0.000");
       }
     }
@@ -155,13 +156,18 @@ namespace zenveDor
 
       String unixFileName = fileName.Replace('\\', '/');
       process.StartInfo.Arguments = "-ini zenvedor.ini \"" + unixFileName + "\"";
-      // In debug mode nothing is redirected and the shell runs the compiler in its own window.
+      // In debug mode the compiler runs in its own window, where its errors show; its output is
+      // always read, as the compile needs it.
       process.StartInfo.RedirectStandardError  = ! debug;
       process.StartInfo.RedirectStandardInput  = ! debug;
-      process.StartInfo.RedirectStandardOutput = ! debug;
-      process.StartInfo.UseShellExecute        = debug;
+      process.StartInfo.RedirectStandardOutput = true;
+      process.StartInfo.UseShellExecute        = false;
+      process.StartInfo.CreateNoWindow         = ! debug;
 
       process.Start();
+      // Standard error is drained so that a full pipe never blocks the compiler.
+      if (! debug)
+        process.BeginErrorReadLine();
 
       output = process.StandardOutput;
 
@@ -231,7 +237,7 @@ namespace zenveDor
           string[] words = line.Split(' ');
           cpo.positions = new double[machine.Axes.Length];
           foreach (AxisState axis in machine.Axes) {
-            double posD              = double.Parse(words[axis.Id]);
+            double posD              = double.Parse(words[axis.Id], CultureInfo.InvariantCulture);
             // Card positions are in steps: 2.5 mm at 200 steps/mm gives 500.
             cpo.positions[axis.Id]   = posD * (double) axis.Definition.StepPerMm;
 

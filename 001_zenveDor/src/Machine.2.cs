@@ -673,7 +673,7 @@ namespace zenveDor {
       // The unit is lowercased so it matches a registered unit string exactly in the
       // case-sensitive lookup that follows.
       enteredUnitString     = match.Groups[4].Captures[0].ToString().ToLower();
-      quantity              = Double.Parse(numberString) * conversionFactorForUnitString(enteredUnitString);
+      quantity              = Double.Parse(numberString, System.Globalization.CultureInfo.InvariantCulture) * conversionFactorForUnitString(enteredUnitString);
       formattedString       = numberString + " " + enteredUnitString;
     }
     protected override void copyFrom(Property another) {
@@ -734,9 +734,8 @@ namespace zenveDor {
         return quantity;
       }
       set {
-        // No space is put before the unit, and "F10" uses the current culture, so a comma decimal
-        // separator would fail the parse.
-        FormattedString = string.Format("{0:F10}", value) + unitString;
+        // No space is put before the unit; the number is written with a period, as parse reads it.
+        FormattedString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F10}", value) + unitString;
       }
     }
     private string enteredUnitString;

@@ -13,6 +13,8 @@ class GCodeCompilerStandIn {
   static StreamWriter output = new StreamWriter(Console.OpenStandardOutput());
 
   static int Main(string[] args) {
+    // Numbers are read and written with a period, whatever the user's culture, as a C program does.
+    System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
     int iniIndex = Array.IndexOf(args, "-ini");
     string[] ini = File.ReadAllLines(args[iniIndex + 1]);
     string source = args.Where((a, i) => i != iniIndex && i != iniIndex + 1).Last();
