@@ -53,6 +53,10 @@ public class ControlTests : Connected
     waitUntil(() => steps(0) == 0 && steps(1) != 0);
     clickMenuItem(machineLabel, "Zero All Coordinates");
     waitUntil(() => steps(1) == 0);
+    var offsetLabel = new CoordinateLabel(machine, 2);
+    offsetLabel.CoordinateStyle = CoordinateStyle.OffsetCoordinates;
+    machine.Tool = new ToolDefinition();
+    Assert.Equal("-1.0000 in", offsetLabel.Text);
     var partLabel = new CoordinateLabel(machine, 1);
     partLabel.CoordinateStyle = CoordinateStyle.PartCoordinates;
     machine.PartLocationLocked = true;
@@ -65,7 +69,7 @@ public class ControlTests : Connected
     Assert.False(machine.PartLocationLocked);
   }
 
-  static void clickMenuItem(Control control, string text)
+  internal static void clickMenuItem(Control control, string text)
   {
     control.ContextMenuStrip.Show(control, 0, 0);
     ToolStripItem item = control.ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text == text);
@@ -109,6 +113,11 @@ public class ControlTests : Connected
     Assert.Equal("Serial Number 20070", about.lblSerialNumber.Text);
     Assert.Equal("Firmware Version 2.0.0.0", about.lblFirmVersion.Text);
     about.Close();
+    machine.eraseSdCard();
+    waitUntil(() => machine.Status.IsSdCardValid && machine.Alerts.MenuItems == null);
+    var withoutAlertMenu = new MachineToolStripDropDownButton(machine);
+    machine.refreshStatusAndRaiseEvent();
+    Assert.Equal("About", withoutAlertMenu.DropDownItems[0].Text);
   }
 
   class HomeForm : Form { }

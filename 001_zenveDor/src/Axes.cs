@@ -77,7 +77,7 @@ namespace zenveDor {
 		{ 
 			get 
 			{
-				return doubleInUnitsString(PositionInMm - OffsetPositionInMm);
+				return doubleInUnitsString(OffsetPositionInMm);
 			} 
 		}
 		public double OffsetPositionInMm
@@ -168,17 +168,17 @@ namespace zenveDor {
 		public Mm Max { get { return max; }
 			set {
 				max = value;
-				// Setting Max below Min pulls Min down with it, so Min never exceeds Max.
+				// Setting Max below Min pulls Min down to a copy of it, so Min never exceeds Max.
 				if (min > max)
-					min = max;
+					min = new Mm(max);
 			}
 		}
 		public Mm Min { get { return min; }
 			set {
 				min = value;
-				// Setting Min above Max pushes Max up with it, keeping the same ordering.
+				// Setting Min above Max pushes Max up to a copy of it, keeping the same ordering.
 				if (min > max)
-					max = min;
+					max = new Mm(min);
 			}
 		}
 		public double WidthInMm

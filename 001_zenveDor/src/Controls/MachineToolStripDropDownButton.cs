@@ -10,8 +10,8 @@ namespace zenveDor.Controls
 
 		public virtual void statusChanged()
 		{
-			// The drop-down is rebuilt only when the alerts hand over a different array.
-			if (!object.ReferenceEquals(Machine.Alerts.MenuItems, current))
+			// The drop-down is built at first and rebuilt when the alerts hand over a different array.
+			if (DropDownItems.Count == 0 || !object.ReferenceEquals(Machine.Alerts.MenuItems, current))
 			{
 				current = Machine.Alerts.MenuItems;
 				DropDownItems.Clear();
