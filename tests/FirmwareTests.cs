@@ -1,4 +1,8 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Reflection;
+using System.Threading;
 using Xunit;
 using zenveDor;
 
@@ -22,6 +26,18 @@ public class FirmwareTests : Connected
     finally {
       Environment.SetEnvironmentVariable("ZENVEDOR_FIRMWARE_VERSION", null);
     }
+  }
+
+  [Fact]
+  public void ImageBlocksWithoutARowNumberArePassedOver()
+  {
+    var image = new Bitmap(34, 32, PixelFormat.Format8bppIndexed);
+    var updater = new FirmwareUpdater(machine.Log, machine.zenveDor);
+    var write = new Thread(() => typeof(FirmwareUpdater).GetMethod("WriteImage", BindingFlags.NonPublic | BindingFlags.Instance)
+      .Invoke(updater, new object[] { image }));
+    write.IsBackground = true;
+    write.Start();
+    Assert.True(write.Join(10000));
   }
 
   [Fact]

@@ -42,14 +42,15 @@ namespace zenveDor {
 
             // The bitmap made above is replaced, so the resource image itself must already be 8
             // bits per pixel for the lock below.
+            pgmImage.Dispose();
             pgmImage = (Bitmap)image;
 
             var bitmapMeasure = new Rectangle(0, 0, pgmImage.Width, pgmImage.Height);
             pgmImage.Clone(bitmapMeasure, PixelFormat.Format8bppIndexed);
             var bitmapData = pgmImage.LockBits(bitmapMeasure, ImageLockMode.ReadWrite, PixelFormat.Format8bppIndexed);
             var imagePtr = bitmapData.Scan0;
-            // Assumes each scan line takes Width plus 4 bytes.
-            var length = (pgmImage.Width + 4) * pgmImage.Height;
+            // Each scan line takes Stride bytes, the width rounded up to a multiple of four.
+            var length = bitmapData.Stride * pgmImage.Height;
             var bytes = new Byte[length];
             Marshal.Copy(imagePtr, bytes, 0, length);
             pgmImage.UnlockBits(bitmapData);
@@ -75,6 +76,10 @@ namespace zenveDor {
                         }
                         rowByte = rowByte + 2;
                     }
+                }
+                else {
+                    // A block without a row number is passed over whole.
+                    rowByte += 16 * (pgmImage.Width + 2);
                 }
                 // Only row numbers from 49152 to 65024 are written; other blocks are skipped.
                 if (rowNumber >= 49152 && rowNumber <= 65024) {
@@ -106,6 +111,8 @@ namespace zenveDor {
                 var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Machine.Resources.888645052.bmp");
                 var image = Image.FromStream(stream);
                 WriteImage(image);
+                image.Dispose();
+                stream.Close();
                 zenveDor.close();
                 // After writing, reconnecting restarts the device through the loader and into
                 // firmware mode.
