@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 using zenveDor;
 using zenveDor.Controls;
@@ -58,6 +59,30 @@ public class SaveableItemsTests : Connected
     Assert.True(DateTime.Now - start > TimeSpan.FromSeconds(0.2));
     machine.refreshStatusAndRaiseEvent();
     Assert.Equal(new[] { (int)(-1 * StepsPerMm), (int)(0.5 * StepsPerMm), 100 }, new[] { steps(0), steps(1), steps(2) });
+  }
+
+  [Fact]
+  public void AnEditFormClosedUnsavedAsksFirstAfterAnotherWasSaved()
+  {
+    var box = new ToolsComboBox(machine, new ToolDefinitionsCollection(folder + "/tool_definitions.dat"));
+    ControlTests.clickMenuItem(box, "Create new tool");
+    Application.OpenForms.Cast<Form>().Last().Controls[0].Controls[1].Controls.Cast<Button>().First(b => b.Text == "Save").PerformClick();
+    ControlTests.clickMenuItem(box, "Edit");
+    Form edit = Application.OpenForms.Cast<Form>().Last();
+    string asked = null;
+    var answer = new Timer { Interval = 50, Enabled = true };
+    answer.Tick += delegate {
+      Form prompt = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != edit && f.Text == "Discard Changes?");
+      if (prompt != null) {
+        asked = prompt.Text;
+        prompt.Close();
+      }
+    };
+    edit.Close();
+    answer.Dispose();
+    Assert.Equal("Discard Changes?", asked);
+    Assert.True(edit.Visible);
+    edit.Dispose();
   }
 
   [Fact]

@@ -96,9 +96,11 @@ namespace zenveDor.Controls
 					selectedObject = copy;
 					// Storing under the name replaces any item of the same name.
 					collection[copy.Name] = copy;
-					// Set before Close so the closing handler skips the discard prompt.
+					// Set while Close runs so the closing handler skips the discard prompt of this form
+					// alone.
 					saving = true;
 					form.Close();
+					saving = false;
 					afterSaveDelegate();
 				};
 			Button cancelButton = new Button();
