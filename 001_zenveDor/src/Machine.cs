@@ -369,6 +369,7 @@ namespace zenveDor {
 		#region public methods
 		public void close()
 		{
+			periodicRefreshTimer.Enabled = false;
 			disconnect();
 			this.Commands.CompileToSdCard.stopCompiler();
 		}

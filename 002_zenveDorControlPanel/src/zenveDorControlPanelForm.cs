@@ -135,8 +135,10 @@ namespace zenveDorControlPanel
           }
         }
 
-        // Controls are removed only after their dependencies are released, then d rebuilds the
-        // contents for the new definition.
+        // Controls are removed and disposed only after their dependencies are released, then d
+        // rebuilds the contents for the new definition.
+        foreach (Control control in new ArrayList (topOfStack.Controls))
+          control.Dispose ();
         topOfStack.Controls.Clear ();
         buildStack.Push (topOfStack);
         d ();

@@ -12,8 +12,10 @@ namespace zenveDor.Controls {
             SuspendLayout();
             // Copies the collection first because removing from Controls while enumerating it
             // would change the collection being iterated.
-            foreach (Control control in new System.Collections.ArrayList(Controls))
+            foreach (Control control in new System.Collections.ArrayList(Controls)) {
                 Controls.Remove(control);
+                control.Dispose();
+            }
             useDefinition();
             // Refreshes the new controls at once so they show the current status without waiting
             // for the next status event.

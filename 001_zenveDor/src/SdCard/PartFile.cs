@@ -106,7 +106,8 @@ namespace zenveDor.SdCard
 
     internal void fromBuffer(Buffer buffer)
     {
-      StringReader sr       = new StringReader(buffer.asString());
+      // The zeros after the XML text are not part of it.
+      StringReader sr       = new StringReader(buffer.asString().TrimEnd('\0'));
       XmlTextReader xmlReader = new XmlTextReader(sr);
       // No resolver, so external entities in a card header are never fetched.
       xmlReader.XmlResolver = null;
