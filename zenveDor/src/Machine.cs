@@ -343,10 +343,10 @@ namespace zenveDor {
 				throw new ApplicationException("run thread is already active");
 			}
 			moveToPart = setMoveToPart;
-			runThread = new Thread(new ThreadStart(runSdCard2));
+			runThread = new Thread(new ThreadStart(runSdCardThreadStart));
 			runThread.Start();
 		}
-		private void runSdCard2()
+		private void runSdCardThreadStart()
 		{
 			// The part location is locked for the run and is not unlocked here.
 			PartLocationLocked = true;

@@ -7,15 +7,15 @@ namespace zenveDor
     {
         protected override void couldNotReadFile()
         {
-            List<SaveableItem> ll = new List<SaveableItem>();
-            SaveableItem ni = newItem();
+            List<SaveableItem> items = new List<SaveableItem>();
+            SaveableItem item = newItem();
             // This name must match the key used by FactorySettings; renaming one without the other
             // breaks that lookup.
-            ni.Name = "Factory Settings";
-            ll.Add(ni);
+            item.Name = "Factory Settings";
+            items.Add(item);
             // Replaces the whole list, so the collection holds exactly one entry when the file
             // cannot be read.
-            Items = ll;
+            Items = items;
         }
         protected override string namePrefix()
         {

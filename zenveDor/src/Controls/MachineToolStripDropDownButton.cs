@@ -29,12 +29,12 @@ namespace zenveDor.Controls
 					try
 					{
 						int firmwareVersion = Machine.zenveDor.firmwareStatus.firmwareVersion;
-						int i = firmwareVersion / 1000;
-						int j = (firmwareVersion - i * 1000) / 100;
-						int k = (firmwareVersion - i * 1000 - j * 100) / 10;
-						int l = firmwareVersion - i * 1000 - j * 100 - k * 10;
+						int thousands = firmwareVersion / 1000;
+						int hundreds = (firmwareVersion - thousands * 1000) / 100;
+						int tens = (firmwareVersion - thousands * 1000 - hundreds * 100) / 10;
+						int ones = firmwareVersion - thousands * 1000 - hundreds * 100 - tens * 10;
 						form.lblSerialNumber.Text = string.Format("Serial Number {0}", Machine.zenveDor.loaderStatus.hardwareSerialNumber.ToString());
-						form.lblFirmVersion.Text = string.Format("Firmware Version {0}.{1}.{2}.{3}", i, j, k, l);
+						form.lblFirmVersion.Text = string.Format("Firmware Version {0}.{1}.{2}.{3}", thousands, hundreds, tens, ones);
 					}
 					catch { }
 					form.Show();
