@@ -37,7 +37,7 @@ namespace zenveDor {
             int dataByte;
             ushort rowNumber;
 
-            var sendData = new byte[512];
+            var sendData = new byte[ZenveDor.DataBlockSize];
             Bitmap pgmImage = new Bitmap(image.Width, image.Height, PixelFormat.Format8bppIndexed);
 
             // The bitmap made above is replaced, so the resource image itself must already be 8

@@ -45,12 +45,12 @@ namespace zenveDor
     {
       // Between one and six axes are allowed, and names must be unique because the compiler's
       // coordinates and sections are keyed by them.
-      if (value.Length < 1  ||  
-            value.Length > 6) {
+      if (value.Length < Machine.MinNumberOfAxes  ||  
+            value.Length > Machine.MaxNumberOfAxes) {
         throw new ArgumentOutOfRangeException("Number Of Axes",
                                               value.Length,
                                               String.Format("Number of axes must be between {0} and {1}",
-                                              1, 6));
+                                              Machine.MinNumberOfAxes, Machine.MaxNumberOfAxes));
       }
       Dictionary<string, bool> axisNamesMap = new Dictionary<string, bool>();
       foreach (Axis axis in value) {

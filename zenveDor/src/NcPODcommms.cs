@@ -20,8 +20,8 @@ namespace zenveDor {
     /// <summary>
     /// Holds one entry per axis, six in all.
     /// </summary>
-    internal int[] axes = new int[6];
-    internal int[] fractionalSteps = new int[6];
+    internal int[] axes = new int[ZenveDor.NumberOfAxes];
+    internal int[] fractionalSteps = new int[ZenveDor.NumberOfAxes];
     public override string ToString() {
       return string.Format("{0} {1} {2} out {3:X} in {4:X} firmware {5}",
         "updateTime?",
@@ -35,7 +35,7 @@ namespace zenveDor {
     internal int velocity;
     internal ushort loc;
     internal uint sequenceNumber;
-    internal int[] axes = new int[6];
+    internal int[] axes = new int[ZenveDor.NumberOfAxes];
     internal ZenveDorCommand() {
     }
     internal ZenveDorCommand(usbCommandEnum setCom) {

@@ -364,7 +364,7 @@ namespace zenveDor {
       factor = another.factor;
     }
     internal static double in_to_mm(double inches) {
-      return inches * 25.4;
+      return inches * Machine.MillimetersPerInch;
     }
     internal string unitString;
     internal double factor;
@@ -373,7 +373,7 @@ namespace zenveDor {
   public class Mm : DoubleWithUnitProperty {
     public Mm()
       : base("mm") {
-      addConversion(new Conversion("in", 25.4));
+      addConversion(new Conversion("in", Machine.MillimetersPerInch));
     }
     public Mm(Mm another)
       : base(another) {
@@ -386,7 +386,7 @@ namespace zenveDor {
   internal class MmPerSecPerSec : DoubleWithUnitProperty {
     public MmPerSecPerSec()
       : base("mm/s/s") {
-      addConversion(new Conversion("in/s/s", 25.4));
+      addConversion(new Conversion("in/s/s", Machine.MillimetersPerInch));
     }
     public MmPerSecPerSec(MmPerSecPerSec another)
       : base(another) {
@@ -399,11 +399,11 @@ namespace zenveDor {
   public class MmPerSec : DoubleWithUnitProperty {
     public MmPerSec()
       : base("mm/s") {
-      addConversion(new Conversion("in/s", 25.4));
+      addConversion(new Conversion("in/s", Machine.MillimetersPerInch));
       // For per-minute units the factor is per-second divided by 60. For example, 60 mm/min is 1
       // mm/s.
       addConversion(new Conversion("mm/min", 1.0/60));
-      addConversion(new Conversion("in/min", 25.4/60));
+      addConversion(new Conversion("in/min", Machine.MillimetersPerInch/60));
     }
     public MmPerSec(MmPerSec another)
       : base(another) {
@@ -432,7 +432,7 @@ namespace zenveDor {
       : base("step/mm") {
       // Steps per inch divided by 25.4 gives steps per mm. For example, 10000 step/in is about
       // 393.7 step/mm.
-      addConversion(new Conversion("step/in", 1/25.4));
+      addConversion(new Conversion("step/in", 1/Machine.MillimetersPerInch));
       // This overrides the "0 step/mm" set by the base constructor.
       FormattedString = "10000 step/mm";
     }

@@ -420,7 +420,7 @@ namespace zenveDorControlPanel
 
     private void outputButtonsTable ()
     {
-      add (8, 1, (TableLayoutPanel outputButtonsTable) => {
+      add (Machine.MaxNumberOfOutputs, 1, (TableLayoutPanel outputButtonsTable) => {
 
         nowAndWhenDefinitionChanges(() =>{
           for (int i = 0; i < machine.Definition.Outputs.Length; i++) {

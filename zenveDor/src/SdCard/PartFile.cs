@@ -22,7 +22,7 @@ namespace zenveDor.SdCard
     }
 
     private int addressOfBlock(int blockNumber) {
-      return blockNumber * 512;
+      return blockNumber * ZenveDor.DataBlockSize;
     }
 
     internal Buffer headerBufferWithZeros()
