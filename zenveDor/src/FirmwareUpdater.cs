@@ -38,15 +38,10 @@ namespace zenveDor {
             ushort rowNumber;
 
             var sendData = new byte[ZenveDor.DataBlockSize];
-            Bitmap pgmImage = new Bitmap(image.Width, image.Height, PixelFormat.Format8bppIndexed);
-
-            // The bitmap made above is replaced, so the resource image itself must already be 8
-            // bits per pixel for the lock below.
-            pgmImage.Dispose();
-            pgmImage = (Bitmap)image;
+            // The resource image itself must already be 8 bits per pixel for the lock below.
+            Bitmap pgmImage = (Bitmap)image;
 
             var bitmapMeasure = new Rectangle(0, 0, pgmImage.Width, pgmImage.Height);
-            pgmImage.Clone(bitmapMeasure, PixelFormat.Format8bppIndexed);
             var bitmapData = pgmImage.LockBits(bitmapMeasure, ImageLockMode.ReadWrite, PixelFormat.Format8bppIndexed);
             var imagePtr = bitmapData.Scan0;
             // Each scan line takes Stride bytes, the width rounded up to a multiple of four.

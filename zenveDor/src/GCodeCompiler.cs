@@ -129,8 +129,8 @@ namespace zenveDor
         ini.Section = "AXIS_" + axis.Id;
         ini.Write("TYPE", "LINEAR");
         ini.Write("UNITS", "1.0");
-        ini.Write("MAX_VELOCITY", ((double) (DoubleWithUnitProperty) axis.Definition.maxVelocity).ToString(CultureInfo.InvariantCulture));
-        ini.Write("MAX_ACCELERATION", ((double) (DoubleWithUnitProperty) axis.Definition.maxAcceleration).ToString(CultureInfo.InvariantCulture));
+        ini.Write("MAX_VELOCITY", ((double) axis.Definition.maxVelocity).ToString(CultureInfo.InvariantCulture));
+        ini.Write("MAX_ACCELERATION", ((double) axis.Definition.maxAcceleration).ToString(CultureInfo.InvariantCulture));
         ini.Write("BACKLASH", "0.000");
       }
     }

@@ -461,8 +461,8 @@ namespace zenveDor {
 			require (Status.IsOperational);
 			ZenveDorCommand cmd = new ZenveDorCommand(usbCommandEnum.USBOUTPUT);
 			// The mask selects which outputs change; value gives their new state.
-			cmd.axes[0] = (int)mask;
-			cmd.axes[1] = (int)value;
+			cmd.axes[0] = mask;
+			cmd.axes[1] = value;
 			this.zenveDor.sendCommand(cmd);
 		}
 		public void pause()

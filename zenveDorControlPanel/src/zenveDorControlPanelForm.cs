@@ -120,7 +120,6 @@ namespace zenveDorControlPanel
         // allControls yields topOfStack itself first, then every descendant depth-first, so the
         // container is unhooked along with its children before they are cleared.
         foreach (Control control in allControls(topOfStack)) {
-          Type t = control.GetType ();
           if (control.GetType ().IsSubclassOf (typeof(MachineButton))) {
             ((MachineButton)control).Mp.RemoveDependencies ();
           }
