@@ -353,7 +353,7 @@ namespace zenveDor {
 			if (moveToPart)
 				moveToPartLocation();
 			ZenveDorCommand cmd = new ZenveDorCommand(usbCommandEnum.USBRUNFILE);
-			cmd.xAxis = 6;
+			cmd.xAxis = SdCard.PartFile.blocksReservedForHeader;
 			zenveDor.sendCommand(cmd);
 		}
 		internal void waitForMoveDone()
